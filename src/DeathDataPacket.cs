@@ -1,0 +1,5 @@
+public class DeathDataPacket
+{
+    public long PlayerID { get; set; }
+    public long UniqueDeathID { get; set; }
+}

@@ -1,0 +1,5 @@
+public class LootedCrateDataPacket
+{
+    public long UniqueID { get; set; }
+    public long PlayerID { get; set; }
+}

@@ -1,0 +1,5 @@
+class PlayerConnectionInfoPacket
+{
+    public long PlayerID { get; set; }
+    public bool Connected { get; set; }
+}
