@@ -484,7 +484,7 @@ public class BoatCharacter : MonoBehaviour
     {
         Sequence seq = DOTween.Sequence();
         // Waits two seconds after the sinking starts, fades in the overlay, then offers respawn.
-        seq.AppendInterval(2).Append(m_BoatUI.ActiveOverlay(true));
+        seq.AppendInterval(2).Append(m_BoatUI.ActiveOverlay(true, 1));
         seq.AppendCallback(() =>
         {
             m_BoatUI.ActiveRespawnWindow();

@@ -115,6 +115,7 @@ public class StatPanel : MonoBehaviour
 		m_UpgradeText.text = "Upgrade";
 		m_UpgradeButton.interactable = true;
 
+		UpdateCost();
 		m_CostText.gameObject.SetActive( true );
 		m_GoldIcon.gameObject.SetActive( true );
 	}
