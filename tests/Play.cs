@@ -23,7 +23,9 @@ public abstract class Play : IDisposable
 	{
 		GameScenes.Register();
 		SceneManager.LoadScene( 0 );
-		Engine.Frame( Step );
+		// A first frame of some seconds, as a player spends in the menu: the scripts time taps and shots
+		// from time 0.
+		Engine.Frame( 3.0f );
 	}
 
 	public void Dispose()

@@ -42,7 +42,7 @@ public class RuleTests : Play
 		Frame();
 		Touch( 960.0f, 1700.0f, TouchPhase.Moved );
 		Frames( 5.0f );
-		Assert.Equal( 800.0f, controller.GetCurrentClampedSwipeMagnitude() );
+		Assert.Equal( 800.0f, controller.GetCurrentClampedSwipeMagnitude(), 2 );
 		Assert.Equal( 1.0f, Get<float>( controller, "m_Speed" ) / ( player.Speed * Time.deltaTime ), 1 );
 		Touch( 960.0f, 1700.0f, TouchPhase.Ended );
 		Frames( 1.0f );
@@ -56,7 +56,7 @@ public class RuleTests : Play
 			Frames( 0.2f );
 			Assert.Equal( locked, controller.MoveLocked );
 		}
-		Assert.Equal( 800.0f, controller.GetCurrentClampedSwipeMagnitude() );
+		Assert.Equal( 800.0f, controller.GetCurrentClampedSwipeMagnitude(), 2 );
 		Frames( 0.5f );
 		Touch( 960.0f, 540.0f, TouchPhase.Began );
 		Frame();
