@@ -35,7 +35,7 @@ namespace DG.Tweening
 			return m_Complete;
 		}
 
-		internal void Complete( TweenCallback _OnComplete )
+		internal void AddOnComplete( TweenCallback _OnComplete )
 		{
 			m_OnComplete += _OnComplete;
 		}
@@ -68,7 +68,7 @@ namespace DG.Tweening
 
 		public Tweener OnComplete( TweenCallback _Callback )
 		{
-			Complete( _Callback );
+			AddOnComplete( _Callback );
 			return this;
 		}
 	}
@@ -102,7 +102,7 @@ namespace DG.Tweening
 		public Sequence AppendCallback( TweenCallback _Callback )
 		{
 			Tween call = new Tween { m_Duration = () => 0.0f };
-			call.Complete( _Callback );
+			call.AddOnComplete( _Callback );
 			return Insert( m_Duration(), call );
 		}
 
