@@ -2,6 +2,7 @@
 // prefabs the scripts point at, with the Unity stand-in, setting the scripts' serialized fields as the
 // inspector would. Blank objects stand where the art would be.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -114,7 +115,7 @@ public static class GameScenes
 		canonball.AddComponent<SphereCollider>();
 		Add<Canonball>( canonball, "m_HitFx", Effect( "HitFx", 2.0f ), "m_MissFx", Effect( "MissFx", 1.0f ) );
 
-		Set( character, "m_Boats", new System.Collections.Generic.List<GameObject> { Hull( 0 ), Hull( 1 ), Hull( 2 ), Hull( 3 ), Hull( 4 ) }, "m_Water", waterObject,
+		Set( character, "m_Boats", new List<GameObject> { Hull( 0 ), Hull( 1 ), Hull( 2 ), Hull( 3 ), Hull( 4 ) }, "m_Water", waterObject,
 			"m_PlayerBehavior", behavior, "m_MeshAnchor", meshAnchor, "m_CanonballPrefab", canonball, "m_FirePrefab", Effect( "Fire", 1.0f ) );
 		return boat;
 	}

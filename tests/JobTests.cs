@@ -219,11 +219,8 @@ public class JobTests : Play
 	public void Upgrade_BuysWithGold_ShakesWhenShort_ClosesBack()
 	{
 		BoatCharacter player = Host();
-		Join();
-		Loot( player, 2 );
-		RespawnWindow respawn = Sink( player );
-		UpgradeWindow upgrade = Get<UpgradeWindow>( player.UI, "m_UpgradeWindow" );
-		Click( respawn, "m_UpgradeButton" );
+		UpgradeWindow upgrade = OpenUpgrades( player, 2 );
+		RespawnWindow respawn = Get<RespawnWindow>( player.UI, "m_RespawnWindow" );
 		Frames( 1.1f );
 
 		Assert.True( upgrade.gameObject.activeSelf );
@@ -254,11 +251,8 @@ public class JobTests : Play
 	public void Respawn_RestoresHPHullAndPlace_WithTheUpgrades()
 	{
 		BoatCharacter player = Host();
-		Join();
-		Loot( player, 2 );
-		RespawnWindow respawn = Sink( player );
-		Click( respawn, "m_UpgradeButton" );
-		UpgradeWindow upgrade = Get<UpgradeWindow>( player.UI, "m_UpgradeWindow" );
+		UpgradeWindow upgrade = OpenUpgrades( player, 2 );
+		RespawnWindow respawn = Get<RespawnWindow>( player.UI, "m_RespawnWindow" );
 		Click( Get<StatPanel>( upgrade, "m_BodyPanel" ), "m_UpgradeButton" );
 		Click( Get<StatPanel>( upgrade, "m_SailPanel" ), "m_UpgradeButton" );
 		Click( respawn, "m_RespawnButton" );

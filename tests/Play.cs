@@ -143,6 +143,15 @@ public abstract class Play : IDisposable
 		return window;
 	}
 
+	// Gold from crates, then sunk, then the respawn window's Upgrade clicked.
+	protected UpgradeWindow OpenUpgrades( BoatCharacter _Player, int _Crates )
+	{
+		Join();
+		Loot( _Player, _Crates );
+		Click( Sink( _Player ), "m_UpgradeButton" );
+		return Get<UpgradeWindow>( _Player.UI, "m_UpgradeWindow" );
+	}
+
 	public class Remote : INetEventListener
 	{
 		private static MethodInfo s_Copy = typeof( object ).GetMethod( "MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic );

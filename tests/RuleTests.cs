@@ -70,10 +70,7 @@ public class RuleTests : Play
 	public void Upgrades_CostMore_AreCappedByBody_ShowMaxLevel()
 	{
 		BoatCharacter player = Host();
-		Join();
-		Loot( player, 30 );
-		Click( Sink( player ), "m_UpgradeButton" );
-		UpgradeWindow window = Get<UpgradeWindow>( player.UI, "m_UpgradeWindow" );
+		UpgradeWindow window = OpenUpgrades( player, 30 );
 		StatPanel body = Get<StatPanel>( window, "m_BodyPanel" );
 		StatPanel sail = Get<StatPanel>( window, "m_SailPanel" );
 
