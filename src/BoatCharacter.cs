@@ -370,6 +370,8 @@ public class BoatCharacter : MonoBehaviour
         CurrentHP = m_MaxHP;
         // Removes fire effects and frees all anchors for the new life.
         ClearHitAnchor();
+        // Stops a sinking still under way, so it does not pull the respawned boat down.
+        transform.DOKill();
 
         UpdateLocalPositionAndRotation(m_Isle.GetRespawnPosition(_Level), m_Isle.GetRespawnRotation());
     }
@@ -412,14 +414,14 @@ public class BoatCharacter : MonoBehaviour
     }
 
     /// <summary>
-    /// Appends the counter's decimal digits after the network id, e.g. id 42 and counter 7 give
-    /// 427, counter 15 gives 4215.
+    /// Appends the counter in nine decimal digits after the network id, e.g. id 42 and counter 7
+    /// give 42000000007, so ids sharing a digit prefix still give different results.
     /// </summary>
     private long GetNextUniqueID()
     {
         long result = NetworkID;
 
-        for (int i = 0; i < m_IncrementalUniqueID.ToString().Length; i++)
+        for (int i = 0; i < 9; i++)
         {
             result *= 10;
         }
@@ -461,9 +463,8 @@ public class BoatCharacter : MonoBehaviour
             return;
         }
 
-        // The int Range excludes the upper bound, so the last free anchor is never chosen while
-        // more than one remains.
-        int feedbackIndex = Random.Range(0, m_AvailableHitAnchors.Count - 1);
+        // The int Range excludes the upper bound, so any free anchor may be chosen.
+        int feedbackIndex = Random.Range(0, m_AvailableHitAnchors.Count);
 
         Instantiate(m_FirePrefab, m_AvailableHitAnchors[feedbackIndex].transform);
         m_AvailableHitAnchors.RemoveAt(feedbackIndex);

@@ -25,6 +25,7 @@ public class BoatUI : MonoBehaviour
 
 	private Dictionary< BoatCharacter, RectTransform > m_EnemyArrow = new Dictionary<BoatCharacter, RectTransform>();
 	private float m_EnemyMaxDistance = 500.0f;
+	private Coroutine m_HideGoldCoroutine;
 
 	public void Init( BoatCharacter _Character )
 	{
@@ -215,13 +216,17 @@ public class BoatUI : MonoBehaviour
 
 	public void ShowGold()
 	{
+		if( m_HideGoldCoroutine != null )
+		{
+			StopCoroutine( m_HideGoldCoroutine );
+		}
 		StartCoroutine( FadeText( m_GoldText, 0.0f, 1.0f, 0.3f ) );
 		StartCoroutine( FadeImage( m_GoldIcon, 0.0f, 1.0f, 0.3f ) );
 	}
 
 	public void HideGold()
 	{
-		StartCoroutine( WaitAndMakeGoldDisapear( 2.0f ) );
+		m_HideGoldCoroutine = StartCoroutine( WaitAndMakeGoldDisapear( 2.0f ) );
 	}
 
 	private IEnumerator WaitAndMakeGoldDisapear( float _Duration )

@@ -50,6 +50,11 @@ public class Canonball : MonoBehaviour
             GameObject hit = Instantiate(m_HitFx);
             hit.transform.position = transform.position;
         }
+        else
+        {
+            GameObject miss = Instantiate(m_MissFx);
+            miss.transform.position = transform.position;
+        }
 
         // Stops the timeout so a ball already removed on hit is not destroyed twice.
         StopCoroutine(m_DestroyCoroutine);

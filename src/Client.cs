@@ -127,6 +127,8 @@ public class Client : MonoBehaviour, INetEventListener
     private void OnConnectionLost()
     {
         SceneManager.sceneLoaded -= OnSceneLoaded;
+        // Their boats go with the game scene; they are spawned anew after a reconnection.
+        m_OtherPlayers.Clear();
         GoToScene(0);
     }
 

@@ -271,13 +271,28 @@ public class JobTests : Play
 		Vector3 spawn = player.Isle.GetRespawnPosition( 1 );
 		Assert.Equal( spawn.x, player.transform.position.x, 3 );
 		Assert.Equal( spawn.z, player.transform.position.z, 3 );
+
+		// Another player back within the 8 s of its sinking (its death came late) floats upright at its isle.
+		BoatCharacter enemy = Enemy( m_Remote.Id );
+		m_Remote.Send( new DeathDataPacket { PlayerID = m_Remote.Id, UniqueDeathID = 1 } );
+		Frames( 1.0f );
+		m_Remote.Send( new RespawnDataPacket { PlayerID = m_Remote.Id, HPFactor = 1.0f, SpeedFactor = 1.0f, SteeringFactor = 1.0f, DamageFactor = 1.0f } );
+		Frames( 8.0f );
+		Assert.Equal( ( enemy.Isle.GetRespawnPosition( 0 ), enemy.Isle.GetRespawnRotation() ), ( enemy.transform.position, enemy.transform.rotation ) );
 	}
 
 	[Fact]
 	public void Leave_OthersDropTheBoat_AndALostServerBringsTheMenu()
 	{
-		BoatCharacter player = Host();
+		Host();
 		Join();
+		RemoteBoat( Vector3.zero );
+		// This client's connection drops: back at the menu, it finds the server again and meets the others anew.
+		object connection = Get<object>( Get<LiteNetLib.NetManager>( Find<Client>(), "m_NetClient" ), "m_Manager" );
+		connection.GetType().GetMethod( "DisconnectAll", System.Type.EmptyTypes ).Invoke( connection, null );
+		Assert.True( Until( () => Find<MenuController>() ) );
+		Assert.True( Until( () => Get<BoatCharacter>( Find<Client>(), "m_Player" ) ) );
+		BoatCharacter player = Get<BoatCharacter>( Find<Client>(), "m_Player" );
 		BoatCharacter enemy = RemoteBoat( player.transform.position + new Vector3( 200.0f, 0.0f, 0.0f ) );
 		Isle isle = enemy.Isle;
 		RectTransform arrow = Get<Dictionary<BoatCharacter, RectTransform>>( player.UI, "m_EnemyArrow" )[ enemy ];

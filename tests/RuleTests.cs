@@ -93,14 +93,23 @@ public class RuleTests : Play
 	}
 
 	[Fact]
-	public void UniqueIDs_AppendTheCounterToThePlayerID()
+	public void UniqueIDs_StayApart_ForPlayerIDsSharingADigitPrefix()
 	{
 		BoatCharacter player = Host();
-		long id = Find<Client>().GetPlayerConnectID();
+		LiteNetLib.NetPeer peer = Get<LiteNetLib.NetManager>( Find<Client>(), "m_NetClient" ).GetFirstPeer();
+		long id = peer.ConnectId;
 		MethodInfo next = typeof( BoatCharacter ).GetMethod( "GetNextUniqueID", BindingFlags.Instance | BindingFlags.NonPublic );
-		long[] ids = Enumerable.Range( 0, 11 ).Select( i => (long)next.Invoke( player, null ) ).ToArray();
 
-		Assert.Equal( ( id * 10, id * 10 + 9, id * 100 + 10 ), ( ids[ 0 ], ids[ 9 ], ids[ 10 ] ) );
+		// Player 1's 24th shot and player 12's 4th.
+		long Shot( long _PlayerID, int _Counter )
+		{
+			typeof( LiteNetLib.NetPeer ).GetProperty( "ConnectId" ).SetValue( peer, _PlayerID );
+			typeof( BoatCharacter ).GetField( "m_IncrementalUniqueID", BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( player, _Counter );
+			return (long)next.Invoke( player, null );
+		}
+		long[] shots = { Shot( 1, 23 ), Shot( 12, 3 ) };
+		typeof( LiteNetLib.NetPeer ).GetProperty( "ConnectId" ).SetValue( peer, id );
+		Assert.NotEqual( shots[ 0 ], shots[ 1 ] );
 	}
 
 	[Fact]

@@ -181,8 +181,8 @@ namespace DG.Tweening
 		{
 			return To( _Transform, _Duration, () =>
 			{
-				Vector3 from = _Transform.position;
-				return p => _Transform.position = new Vector3( from.x, Mathf.Lerp( from.y, _Y, p ), from.z );
+				float from = _Transform.position.y;
+				return p => _Transform.position = new Vector3( _Transform.position.x, Mathf.Lerp( from, _Y, p ), _Transform.position.z );
 			} );
 		}
 
@@ -226,6 +226,12 @@ namespace DG.Tweening
 				tween.Goto( tween.m_Duration() );
 				DOTween.s_Tweens.Remove( tween );
 			}
+		}
+
+		// Stops every tween on the transform where it is.
+		public static void DOKill( this Transform _Transform )
+		{
+			DOTween.s_Tweens.RemoveAll( t => t.m_Target == _Transform );
 		}
 
 		public static Tweener DOFade( this Image _Image, float _Alpha, float _Duration )
