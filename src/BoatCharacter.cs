@@ -447,11 +447,11 @@ public class BoatCharacter : MonoBehaviour
     private void DoDamageFeedback()
     {
         // Fraction of fire spots still free; 1 when none are burning.
-        float claped = (float)m_AvailableHitAnchors.Count / (float)m_HitAnchors.Count;
+        float freeAnchorRatio = (float)m_AvailableHitAnchors.Count / (float)m_HitAnchors.Count;
 
         // Each new fire needs HP to fall further: with 4 anchors and 4 free, below 80 percent;
         // with 3 free, below 60 percent.
-        if (CurrentHP < m_MaxHP * 0.8f * claped)
+        if (CurrentHP < m_MaxHP * 0.8f * freeAnchorRatio)
         {
             SpawnFireFeedback();
         }
@@ -478,8 +478,8 @@ public class BoatCharacter : MonoBehaviour
         float randomX = 60 * Random.Range(-1, 2);
         float randomZ = 60 * Random.Range(-1, 2);
 
-        Vector3 randomUnitVector = new Vector3(randomX, 0.0f, randomZ);
-        transform.DORotate(randomUnitVector, 8.0f, RotateMode.Fast);
+        Vector3 randomRotation = new Vector3(randomX, 0.0f, randomZ);
+        transform.DORotate(randomRotation, 8.0f, RotateMode.Fast);
     }
     private void DeathUI()
     {

@@ -28,7 +28,7 @@ public class BoatController : MonoBehaviour
     private float           m_LastClickTime     = 0.0f;
     private float           m_Speed             = 0.0f;
 
-    private float           m_DoubleClickMinTime    = 0.5f;
+    private float           m_DoubleClickMaxTime    = 0.5f;
     private float           m_SwipeMaxMagnitude     = 800.0f;
     private float           m_MinSpeed              = 0.0001f;
     private float           m_RotationDamp          = 0.01f;
@@ -129,7 +129,7 @@ public class BoatController : MonoBehaviour
         m_WasMoveLocked = m_MoveLocked;
         // A second tap within half a second locks movement: the boat keeps steering toward the
         // tapped side at full swipe.
-        m_MoveLocked = Time.time < m_LastClickTime + m_DoubleClickMinTime;
+        m_MoveLocked = Time.time < m_LastClickTime + m_DoubleClickMaxTime;
 
         // While locked, direction runs from the tap to the screen centre at maximum length,
         // meaning full speed.

@@ -65,12 +65,12 @@ public class Canon : MonoBehaviour
     }
     public bool IsOnTheRight(Vector3 _TargetDir, float _Angle)
     {
-        // Despite the name, a negative dot product means the target lies behind this rotated
-        // direction.
+        // _TargetDir runs from the target to the muzzle, so a negative dot product means the
+        // target lies ahead along this rotated direction.
         Vector3 dir     = Quaternion.AngleAxis(_Angle, Vector3.up) * transform.forward;
-        float cross     = Vector3.Dot(_TargetDir, dir);
+        float dot       = Vector3.Dot(_TargetDir, dir);
 
-        return cross < 0.0f;
+        return dot < 0.0f;
     }
     public void Shoot(GameObject _Enemy)
     {

@@ -71,14 +71,14 @@ struct CanonballData
         m_Damage = _Damage;
     }
 
-    public static void Serialize(NetDataWriter _Writer, CanonballData _Player)
+    public static void Serialize(NetDataWriter _Writer, CanonballData _Canonball)
     {
-        _Writer.Put(_Player.OwnerID);
-        _Writer.Put(_Player.UniqueID);
-        _Writer.PutArray(_Player.Position);
-        _Writer.PutArray(_Player.Rotation);
-        _Writer.Put(_Player.InitialSpeed);
-        _Writer.Put(_Player.Damage);
+        _Writer.Put(_Canonball.OwnerID);
+        _Writer.Put(_Canonball.UniqueID);
+        _Writer.PutArray(_Canonball.Position);
+        _Writer.PutArray(_Canonball.Rotation);
+        _Writer.Put(_Canonball.InitialSpeed);
+        _Writer.Put(_Canonball.Damage);
     }
 
     public static CanonballData Deserialize(NetDataReader reader)

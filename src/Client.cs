@@ -242,13 +242,13 @@ public class Client : MonoBehaviour, INetEventListener
         else
             player = m_OtherPlayers[playerID];
 
-        int scrollLevel = _RespawnPacket.Level;
+        int level = _RespawnPacket.Level;
         float HPFactor = _RespawnPacket.HPFactor;
         float SpeedFactor = _RespawnPacket.SpeedFactor;
         float SteeringFactor = _RespawnPacket.SteeringFactor;
         float DamageFactor = _RespawnPacket.DamageFactor;
 
-        player.OnRespawn(scrollLevel, HPFactor, SpeedFactor, SteeringFactor, DamageFactor);
+        player.OnRespawn(level, HPFactor, SpeedFactor, SteeringFactor, DamageFactor);
     }
 
     private void OnLootedCrateDataPacketReceived(LootedCrateDataPacket _CratePacket, NetPeer _Peer)

@@ -8,14 +8,14 @@ class IsleDataPacket
 
 struct IsleData
 {
-    private long m_OwnedID;
+    private long m_OwnerID;
     private Vector3 m_Position;
     private Quaternion m_Rotation;
 
     public long OwnerID
     {
-        get { return m_OwnedID; }
-        private set { m_OwnedID = value; }
+        get { return m_OwnerID; }
+        private set { m_OwnerID = value; }
     }
 
     public float[] Position
@@ -30,16 +30,16 @@ struct IsleData
         private set { m_Rotation = new Quaternion(value[0], value[1], value[2], value[3]); }
     }
     
-    public IsleData(long _OwnedID, Vector3 _Position, Quaternion _Rotation)
+    public IsleData(long _OwnerID, Vector3 _Position, Quaternion _Rotation)
     {
-        m_OwnedID = _OwnedID;
+        m_OwnerID = _OwnerID;
         m_Position = _Position;
         m_Rotation = _Rotation;
     }
 
-    public IsleData(long _OwnedID, float[] _Position, float[] _Rotation)
+    public IsleData(long _OwnerID, float[] _Position, float[] _Rotation)
     {
-        m_OwnedID = _OwnedID;
+        m_OwnerID = _OwnerID;
         m_Position = new Vector3(_Position[0], _Position[1], _Position[2]);
         m_Rotation = new Quaternion(_Rotation[0], _Rotation[1], _Rotation[2], _Rotation[3]);
     }
