@@ -447,7 +447,7 @@ public class BoatCharacter : MonoBehaviour
     private void DoDamageFeedback()
     {
         // Fraction of fire spots still free; 1 when none are burning.
-        float freeAnchorRatio = (float)m_AvailableHitAnchors.Count / (float)m_HitAnchors.Count;
+        float freeAnchorRatio = (float)m_AvailableHitAnchors.Count / m_HitAnchors.Count;
 
         // Each new fire needs HP to fall further: with 4 anchors and 4 free, below 80 percent;
         // with 3 free, below 60 percent.

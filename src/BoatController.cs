@@ -184,10 +184,8 @@ public class BoatController : MonoBehaviour
     }
     public Quaternion GetWantedBoatRotation()
     {
-        float angle = 0.0f;
-
         // Atan2(x, y) gives the heading from screen-up; negated for Unity's yaw direction.
-        angle = Mathf.Atan2(GetLastSwipeDirection().x, GetLastSwipeDirection().y) * 180.0f / Mathf.PI;
+        float angle = Mathf.Atan2(GetLastSwipeDirection().x, GetLastSwipeDirection().y) * Mathf.Rad2Deg;
 
         Quaternion result = m_Boat.rotation;
         Vector3 eulerAngles = result.eulerAngles;
@@ -233,7 +231,7 @@ public class BoatController : MonoBehaviour
             m_Speed = 0.0f;
         }
 
-        return transform.position + new Vector3(m_Boat.forward.x, m_Boat.forward.y, m_Boat.forward.z) * m_Speed;
+        return transform.position + m_Boat.forward * m_Speed;
     }
     private Quaternion GetNextRotation()
     {

@@ -108,7 +108,7 @@ public class BoatUI : MonoBehaviour
 	{
 		foreach( KeyValuePair< BoatCharacter, RectTransform > pair in m_EnemyArrow )
 		{
-			bool closeEnemy = ( Vector3.Distance( transform.position, pair.Key.transform.position ) < m_EnemyMaxDistance ) ? true : false;
+			bool closeEnemy = Vector3.Distance( transform.position, pair.Key.transform.position ) < m_EnemyMaxDistance;
 			bool notVisibleInScreen = !IsVisible( pair.Key.gameObject );
 			bool isAlive = pair.Key.IsAlive;
 			bool playerIsAlive = m_Character.IsAlive;

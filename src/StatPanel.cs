@@ -47,7 +47,7 @@ public class StatPanel : MonoBehaviour
 
 	private void UpdateUpgradeBar()
 	{
-		m_UpgradeBar.size = (float)m_Level / (float)m_MaxLevel;
+		m_UpgradeBar.size = (float)m_Level / m_MaxLevel;
 	}
 
 	public void HandleUpgradeClick()
